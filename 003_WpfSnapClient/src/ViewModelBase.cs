@@ -1,0 +1,4 @@
+namespace WpfSnapClient {
+      public class ViewModelBase : MisaDex.Mvvm.NotifyPropertyChangedBase {
+    }
+}
