@@ -125,6 +125,18 @@ namespace MisaDex.Mvvm
         }
 
         /// <summary>
+        /// Set property to new value if it has changed, raise event for the property named by the lambda
+        /// </summary>
+        /// <typeparam name="TProperty"></typeparam>
+        /// <param name="property"></param>
+        /// <param name="value"></param>
+        /// <param name="modifiedPropertyLambda">() => this.Property</param>
+        protected void SafeSetProperty<TProperty>(ref TProperty property, TProperty value, Expression<Func<TProperty>> modifiedPropertyLambda)
+        {
+            PropertyChangedHelper.SafeSetProperty<TProperty>(ref property, value, modifiedPropertyLambda);
+        }
+
+        /// <summary>
         /// Execute action if property has changed, raise event for specified lambda
         /// </summary>
         /// <typeparam name="TClass"></typeparam>

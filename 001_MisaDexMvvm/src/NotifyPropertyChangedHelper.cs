@@ -39,7 +39,21 @@ namespace MisaDex.Mvvm
             RaisePropertyChanged(pi.Name);
         }
 
+        // Use this like:  SafeSetProperty(ref property, value, () => this.Property);
+        // The property must belong to the implementer's type.
+        public void SafeSetProperty<TProperty>(ref TProperty property, TProperty value, Expression<Func<TProperty>> modifiedPropertyLambda)
+        {
+            PropertyInfo pi = CheckPropertyValid(Implementer.GetType(), modifiedPropertyLambda);
+
+            SetProperty<INotifyPropertyChanged, TProperty>(ref property, value, pi.Name);
+        }
+
         public static PropertyInfo CheckPropertyValid<TClass, TProperty>(Expression<Func<TClass, TProperty>> modifiedPropertyLambda)
+        {
+            return CheckPropertyValid(typeof(TClass), modifiedPropertyLambda);
+        }
+
+        private static PropertyInfo CheckPropertyValid(Type thisType, LambdaExpression modifiedPropertyLambda)
         {
             // Extract the modified property from the lambda "x => x.Property"
             MemberExpression memberExpression = modifiedPropertyLambda.Body as MemberExpression;
@@ -58,7 +72,6 @@ namespace MisaDex.Mvvm
             if (propertyInfo == null)
                 throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, "Expression '{0}' refers to a field, not a property.", modifiedPropertyLambda.ToString()));
 
-            Type thisType = typeof(TClass);
             // A property declared on TClass or on one of its base classes is accepted.
             if (thisType != propertyInfo.ReflectedType && !thisType.IsSubclassOf(propertyInfo.ReflectedType))
                 throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, "Expresion '{0}' refers to a property that is not from type {1}.", modifiedPropertyLambda.ToString(), thisType));

@@ -1,3 +1,5 @@
+using System.Runtime.InteropServices;
+
 internal class ApiCallback : WpfSnapClient.IApiCallback
 {
 	unsafe IApiCallback* _callback;
@@ -11,4 +13,8 @@ internal class ApiCallback : WpfSnapClient.IApiCallback
 		_callback = callback;
 	}
 
+	public unsafe void Callback()
+	{
+		Marshal.GetDelegateForFunctionPointer<ApiCallbackFunction>(_callback->Callback)();
+	}
 }

@@ -1,3 +1,5 @@
+using System.Runtime.InteropServices;
+
 internal class ApiCommandCallback : WpfSnapClient.IApiCommandCallback
 {
 	unsafe IApiCommandCallback* _callback;
@@ -9,5 +11,10 @@ internal class ApiCommandCallback : WpfSnapClient.IApiCommandCallback
 	public unsafe ApiCommandCallback(IApiCommandCallback* callback)
 	{
 		_callback = callback;
+	}
+
+	public unsafe string Callback(string command, string args)
+	{
+		return Marshal.GetDelegateForFunctionPointer<ApiCommandCallbackFunction>(_callback->Callback)(command, args);
 	}
 }

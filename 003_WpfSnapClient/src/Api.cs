@@ -6,9 +6,6 @@ using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-using MisaDex.Logging;
-using MisaDex.Wpf;
-
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -304,10 +301,8 @@ namespace WpfSnapClient
                     }
                 case WindowViewModel.WindowMode.Flipper:
                     {
-                        // Plain concatenation needs resources to lack a trailing separator;
-                        // Path.Combine yields "...\Library" here, so this gives
-                        // "...\Library\ticker\".
-                        var tickerFolder = resources + "ticker\\";
+                        // The ticker files come from "...\Library\ticker".
+                        var tickerFolder = Path.Combine(resources, "ticker");
                         ReplaceFile("dsdesc.xml", tickerFolder, directory);
                         ReplaceFile("temdesc.xml", tickerFolder, directory);
                         ReplaceFile("ticker_default.css", tickerFolder, directory);

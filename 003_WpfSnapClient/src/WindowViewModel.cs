@@ -17,6 +17,20 @@ using WpfSnapClient.Settings;
 
 namespace WpfSnapClient {
 	public class WindowViewModel : ViewModelBase {
+		// The host's asset types
+		public enum WindowMode {
+			ScreenSaver = 1,
+			Ticker = 2,
+			Flipper = 3
+		}
+
+		// Commands sent to the host by these names
+		public enum GlobalCallbackFunctionName {
+			shouldBlockUrl,
+			OpenLink,
+			openExternalURL
+		}
+
 		public const string TopPositionKey = "client.position.top";
 		public const string LeftPositionKey = "client.position.left";
 		public const string BottomPositionKey = "client.position.bottom";
