@@ -61,7 +61,6 @@ namespace CefSharp {
     }
 
     public class FrameLoadEndEventArgs : EventArgs {
-        public string Url { get; set; }
     }
 
     public interface IJavascriptCallback {

@@ -39,7 +39,7 @@ namespace CefSharp.Wpf {
         }
 
         public void Load(string url) {
-            FrameLoadEnd?.Invoke(this, new FrameLoadEndEventArgs { Url = url });
+            FrameLoadEnd?.Invoke(this, new FrameLoadEndEventArgs());
         }
 
         public void ExecuteScriptAsync(string script) {
