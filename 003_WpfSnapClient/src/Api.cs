@@ -29,6 +29,7 @@ namespace WpfSnapClient
         private WindowViewModel _windowViewModel;
         private IApiCommandCallback _commandCallback;
         private bool _isDocked;
+        private Window _dummyWindow;
 
         public object AssetInfo
         {
@@ -118,9 +119,9 @@ namespace WpfSnapClient
 
         public Rect TransformRect(Rect displayRect)
         {
-            // Before Create, or after destroy clears _window, a hidden zero-size window supplies
-            // the coordinate context.
-            return new CoordinateTransformer(_window ?? GetDummyWindow()).TransformRect(displayRect);
+            // Before Create, or after destroy clears _window, one hidden zero-size window, made on
+            // first use and kept, supplies the coordinate context.
+            return new CoordinateTransformer(_window ?? (_dummyWindow ?? (_dummyWindow = GetDummyWindow()))).TransformRect(displayRect);
         }
 
         private Window GetDummyWindow()
@@ -360,7 +361,7 @@ namespace WpfSnapClient
                 // The recursive path returns the first AssetData token at any depth;
                 // Value<JProperty> then expects that token to be a property whose value itself
                 // holds AssetData.
-                var tmpl = data.SelectToken("$..AssetData").FirstOrDefault();
+                var tmpl = data.SelectToken("$..AssetData")?.FirstOrDefault();
                 if (tmpl != null)
                 {
                     template = tmpl.Value<JProperty>();

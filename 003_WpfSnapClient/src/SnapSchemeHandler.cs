@@ -29,10 +29,12 @@ namespace WpfSnapClient {
 
             if (hRes != IntPtr.Zero) {
                 Marshal.Copy(loadedRes, data, 0, (Int32)sizeOf);
+                Helpers.FreeLibrary(hResDl);
 
                 return new MemoryStream(data);
             }
             else {
+                Helpers.FreeLibrary(hResDl);
                 return null;
             }
         }

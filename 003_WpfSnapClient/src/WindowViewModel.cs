@@ -79,7 +79,7 @@ namespace WpfSnapClient {
 			if(!string.IsNullOrWhiteSpace(cefArguments)) {
 				var arguments = cefArguments.Split(new string[] {"--"}, StringSplitOptions.RemoveEmptyEntries);
 				foreach(var argument in arguments) {
-					var argumentKeyPair = argument.Split('=');
+					var argumentKeyPair = argument.Trim().Split('=');
 					var key = argumentKeyPair[0];
 					var value = argumentKeyPair.Length == 1 ? key : argumentKeyPair[1];
 					settings.CefCommandLineArgs[key] = value;
@@ -446,7 +446,7 @@ namespace WpfSnapClient {
 			// https://msdn.microsoft.com/en-us/library/system.windows.systemparameters.virtualscreenleft%28v=vs.110%29.aspx
 			var displayArea = new Rect(
 				new Point(SystemParameters.VirtualScreenLeft, SystemParameters.VirtualScreenTop),
-				new Point(SystemParameters.VirtualScreenWidth, SystemParameters.VirtualScreenHeight));
+				new Point(SystemParameters.VirtualScreenLeft + SystemParameters.VirtualScreenWidth, SystemParameters.VirtualScreenTop + SystemParameters.VirtualScreenHeight));
 			return !window.IsEmpty && displayArea.Contains(window);
 		}
 
