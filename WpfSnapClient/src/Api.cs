@@ -55,7 +55,7 @@ namespace WpfSnapClient
                 });
 
                 // Only screensavers navigate immediately; other modes only receive the address.
-                if ((WindowViewModel.WindowMode)((int)assetType) == WindowViewModel.WindowMode.ScreenSaver)
+                if ((WindowViewModel.WindowMode)assetType == WindowViewModel.WindowMode.ScreenSaver)
                 {
                     this._windowViewModel.NavigateCommand.Execute();
                 }
@@ -63,12 +63,12 @@ namespace WpfSnapClient
             }
         }
 
-        public bool HandleLinkClick(string Url, bool isPopup)
+        public bool HandleLinkClick(string url, bool isPopup)
         {
 
             // "chrome" URLs return false so the browser handles them itself; true means the click
             // was consumed here.
-            if (Url.StartsWith("chrome"))
+            if (url.StartsWith("chrome"))
             {
                 return false;
             }
@@ -77,9 +77,9 @@ namespace WpfSnapClient
             {
                 // The callback answer is compared as text; only "true", in any case, blocks the
                 // URL.
-                var xmlHttpRequestCheck = this._commandCallback.Callback(WindowViewModel.GlobalCallbackFunctionName.shouldBlockUrl.ToString(), Url);
+                var shouldBlock = this._commandCallback.Callback(WindowViewModel.GlobalCallbackFunctionName.shouldBlockUrl.ToString(), url);
 
-                if (xmlHttpRequestCheck.Equals("true", StringComparison.InvariantCultureIgnoreCase))
+                if (shouldBlock.Equals("true", StringComparison.InvariantCultureIgnoreCase))
                 {
                     return true;
                 }
@@ -87,19 +87,19 @@ namespace WpfSnapClient
 
             // From here on the command callback is used without a null check, so these schemes
             // require Create to have supplied one.
-            if (Url.StartsWith("snapclient"))
+            if (url.StartsWith("snapclient"))
             {
-                _commandCallback.Callback(WindowViewModel.GlobalCallbackFunctionName.OpenLink.ToString(), Url);
+                _commandCallback.Callback(WindowViewModel.GlobalCallbackFunctionName.OpenLink.ToString(), url);
                 return true;
             }
 
             // The scheme and extension test is a cheap filter; the Uri checks then admit only
             // absolute local non-UNC paths with an .ics extension. Non-matching .ics URLs are
             // still consumed and nothing is opened.
-            if (Url.ToLower().StartsWith("file") && Url.ToLower().EndsWith(".ics"))
+            if (url.ToLower().StartsWith("file") && url.ToLower().EndsWith(".ics"))
             {
                 Uri fileUri;
-                if (Uri.TryCreate(Url, UriKind.Absolute, out fileUri) && fileUri.IsFile && !fileUri.IsUnc
+                if (Uri.TryCreate(url, UriKind.Absolute, out fileUri) && fileUri.IsFile && !fileUri.IsUnc
                     && string.Equals(Path.GetExtension(fileUri.LocalPath), ".ics", StringComparison.OrdinalIgnoreCase))
                 {
                     Process.Start(fileUri.LocalPath);
@@ -108,9 +108,9 @@ namespace WpfSnapClient
             }
 
             // StartsWith("http") also matches https.
-            if (Url.ToLower().StartsWith("http") || Url.ToLower().StartsWith("mailto") || Url.ToLower().StartsWith("ftp"))
+            if (url.ToLower().StartsWith("http") || url.ToLower().StartsWith("mailto") || url.ToLower().StartsWith("ftp"))
             {
-                _commandCallback.Callback(WindowViewModel.GlobalCallbackFunctionName.openExternalURL.ToString(), Url);
+                _commandCallback.Callback(WindowViewModel.GlobalCallbackFunctionName.openExternalURL.ToString(), url);
                 return true;
             }
 
@@ -286,7 +286,7 @@ namespace WpfSnapClient
             ReplaceFile("resizegrip.png", resources, directory);
             ReplaceFile("snapvideo.js", resources, directory);
 
-            switch ((WindowViewModel.WindowMode)((int)assetType))
+            switch ((WindowViewModel.WindowMode)assetType)
             {
                 case WindowViewModel.WindowMode.ScreenSaver:
                     {
@@ -376,7 +376,7 @@ namespace WpfSnapClient
             }
         }
 
-        private static void LoadAssetInformation(JObject assetInfomation, string folder, string file, string sourcePropertyName, string destinationPropertyName)
+        private static void LoadAssetInformation(JObject assetInformation, string folder, string file, string sourcePropertyName, string destinationPropertyName)
         {
             var assetdataFile = Path.Combine(folder, file);
             if (File.Exists(assetdataFile))
@@ -387,7 +387,7 @@ namespace WpfSnapClient
                 xmlDocument.LoadXml(content);
                 JObject obj = JObject.Parse(JsonConvert.SerializeXmlNode(xmlDocument));
 
-                assetInfomation[destinationPropertyName] = obj[sourcePropertyName];
+                assetInformation[destinationPropertyName] = obj[sourcePropertyName];
             }
         }
 
