@@ -19,12 +19,12 @@ namespace WpfSnapClient {
 
         public Rect TransformRect(Rect value) {
             var topLeft = TransformPoint(new Point(value.Left, value.Top));
-            var wh = TransformPoint(new Point(value.Width, value.Height));
+            var size = TransformPoint(new Point(value.Width, value.Height));
             return new Rect {
                 X = topLeft.X,
                 Y = topLeft.Y,
-                Width = wh.X,
-                Height = wh.Y
+                Width = size.X,
+                Height = size.Y
             };
         }
     }

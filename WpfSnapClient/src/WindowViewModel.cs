@@ -64,7 +64,7 @@ namespace WpfSnapClient {
 			var settings = new CefSettings();
 			SetUpRemoteDebugging(settings);
 			settings.RegisterScheme(new CefCustomScheme {
-				SchemeName = "res",
+				SchemeName = SnapSchemeHandlerFactory.SchemeName,
 				SchemeHandlerFactory = new SnapSchemeHandlerFactory()
 			});
 			settings.SetOffScreenRenderingBestPerformanceArgs();
@@ -421,16 +421,16 @@ namespace WpfSnapClient {
 			JavaScriptBridge.SetPersistentSetting(RightPositionKey, this.Left + this.Width);
 		}
 
-		private Rect GetDisplayRectangle(Rect defaultRectange) {
-			var keys = new List<string> {
+		private Rect GetDisplayRectangle(Rect defaultRectangle) {
+			var settings = new List<string> {
 				JavaScriptBridge.GetPersistentSetting(TopPositionKey), 
 				JavaScriptBridge.GetPersistentSetting(LeftPositionKey), 
 				JavaScriptBridge.GetPersistentSetting(BottomPositionKey), 
 				JavaScriptBridge.GetPersistentSetting(RightPositionKey)
 			};
 
-			if(!keys.Any(x => string.IsNullOrEmpty(x))) {
-				var values = keys.Select(x => double.Parse(x)).ToList();
+			if(!settings.Any(x => string.IsNullOrEmpty(x))) {
+				var values = settings.Select(x => double.Parse(x)).ToList();
 				var topLeft = new Point(values[1], values[0]);
 				var bottomRight = new Point(values[3], values[2]);
 				var rect = new Rect(topLeft, bottomRight);
@@ -439,7 +439,7 @@ namespace WpfSnapClient {
 				}
 			}
 			
-			return defaultRectange;
+			return defaultRectangle;
 		}
 
 		private bool IsValidDisplayRectangle(Rect window) {
@@ -485,8 +485,8 @@ namespace WpfSnapClient {
 				try {
 					this.Icon = new System.Windows.Media.Imaging.BitmapImage(new Uri(brandingIconFile));
 				}
-				catch(NotSupportedException notUsed) {
-					Console.WriteLine(string.Format("Failed to load window icon from {0}: {1}", brandingIconFile, notUsed.Message));
+				catch(NotSupportedException ex) {
+					Console.WriteLine(string.Format("Failed to load window icon from {0}: {1}", brandingIconFile, ex.Message));
 				}
 			}
 			else {
@@ -554,9 +554,9 @@ namespace WpfSnapClient {
 						else {
 							this.WindowState = WindowState.Normal;
 							var position = eventArgs.Args.Split(';').Select(x => Convert.ToInt32(x)).ToArray();
-							var point = (Size)new Point(position[0], position[1]);
-							this.Width = point.Width;
-							this.Height = point.Height;
+							var size = (Size)new Point(position[0], position[1]);
+							this.Width = size.Width;
+							this.Height = size.Height;
 							SaveDisplayRectangle();
 						}
 					}
