@@ -41,8 +41,8 @@ namespace WpfSnapClient {
 
 
         private static string GetResourcePath(string resourceUrl) {
-            var matches = Regex.Match(resourceUrl, @"://(.*?\.(scr|dll))/");
-            var lib = matches.Success ? matches.Groups[1].Value : "SnapRes.dll";
+            var match = Regex.Match(resourceUrl, @"://(.*?\.(scr|dll))/");
+            var lib = match.Success ? match.Groups[1].Value : "SnapRes.dll";
             return Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location),lib);
         }
     }
